@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Reflection;
+using DimensionalDungeon;
+using SdlDotNet.Core;
+using SdlDotNet.Input;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DimensionalDungeon.Tests
+{
+    /// <summary>Runs Program.Main as a user does: answers the menu, lets it tick, then presses Escape.</summary>
+    static class Game
+    {
+        const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Static;
+
+        /// <summary>Returns what Main printed; onTick runs before each of the program's ticks.</summary>
+        public static string Start(string menuAnswers, int ticks = 1, Action<int> onTick = null)
+        {
+            foreach (FieldInfo field in typeof(Events).GetFields(Hidden))
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+                    field.SetValue(null, null);
+            Program.width = 1280;
+            Program.height = 720;
+            Program.bestZoom = 2;
+            int count = 0;
+            Events.Tick += (sender, args) =>
+            {
+                onTick?.Invoke(count);
+                if (++count == ticks)
+                    Press(Key.Escape);
+                else if (count > ticks + 100)
+                    Events.QuitApplication();
+            };
+            TextWriter output = Console.Out;
+            StringWriter printed = new StringWriter();
+            Console.SetIn(new StringReader(menuAnswers));
+            Console.SetOut(printed);
+            try
+            {
+                typeof(Program).GetMethod("Main", Hidden).Invoke(null, new object[] { new string[0] });
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
+            Assert.True(count <= ticks, "Escape did not end the program");
+            return printed.ToString();
+        }
+
+        /// <summary>Raises the key event the way the window does.</summary>
+        public static void Press(Key key)
+        {
+            typeof(Events).GetMethod("OnKeyboardDown", Hidden).Invoke(null, new object[] { new KeyboardEventArgs(key) });
+        }
+    }
+}
