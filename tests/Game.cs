@@ -49,6 +49,15 @@ namespace DimensionalDungeon.Tests
             return printed.ToString();
         }
 
+        /// <summary>Asserts that the world holds the tiles a text map's rows give, portal lines left out.</summary>
+        public static void AssertTilesOf(string textMap)
+        {
+            string[] rows = new StreamReader(Tools.LoadFile("CustomMaps/" + textMap)).ReadToEnd().Split('\n');
+            for (int y = 0; y < rows.Length && !rows[y].StartsWith("p"); y++)
+                for (int x = 0; x < rows[y].Length; x++)
+                    Assert.Equal(" #~".IndexOf(rows[y][x]), Array.IndexOf(Program.world.tileTypes, Program.world.tiles[x, y].TileType));
+        }
+
         /// <summary>Raises the key event the way the window does.</summary>
         public static void Press(Key key)
         {

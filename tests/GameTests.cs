@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Text.RegularExpressions;
 using DimensionalDungeon;
 using SdlDotNet.Graphics;
@@ -46,10 +45,7 @@ namespace DimensionalDungeon.Tests
             string printed = Game.Start("\nmap\n6\n-1\n0\n", ticks: 3);
 
             Assert.Equal(5, Regex.Matches(printed, "Enter a number for a map:").Count);
-            string[] rows = new StreamReader(Tools.LoadFile("CustomMaps/DefaultMap.txt")).ReadToEnd().Split('\n');
-            for (int y = 0; y < rows.Length; y++)
-                for (int x = 0; x < rows[y].Length; x++)
-                    Assert.Equal(rows[y][x] == '#', Program.world.tiles[x, y].TileType.surface == "wall");
+            Game.AssertTilesOf("DefaultMap.txt");
             // The player is drawn where the camera's last frame put it.
             int playerX = (int)(-Program.camera.position.X * Program.PixelUnitSize) + (Program.width - Program.UnitSize) / 2 + Program.player.PixelX;
             int playerY = (int)(-Program.camera.position.Y * Program.PixelUnitSize) + (Program.height - Program.UnitSize) / 2 + Program.player.PixelY;
