@@ -46,7 +46,7 @@ namespace DimensionalDungeon
 		public static Assembly assembly = Assembly.GetExecutingAssembly();
 
 		public static Player player;
-		public static List<Enemy> enemies;
+		public static List<Enemy> enemies = new List<Enemy>();
 		public static string title = "DimensionalDungeon";
 		public static Camera camera;
 
@@ -114,8 +114,11 @@ namespace DimensionalDungeon
 			Surface portalSurface = Tools.ConvertSurface(surface);
 			surface.Fill(Color.Cyan);
 			Surface portalSurface2 = Tools.ConvertSurface(surface);
+			surface.Fill(Color.Orange);
+			Surface enemySurface = Tools.ConvertSurface(surface);
 			int[,] map = new int[0, 0];
 			List<Tuple<Point, Point, bool>> portals = new List<Tuple<Point, Point, bool>>();
+			List<Point> enemyLocations = new List<Point>();
 
 			int playerX = 1;
 			int playerY = 1;
@@ -207,6 +210,11 @@ namespace DimensionalDungeon
 						mapLines[counter].Add(0);
 					else if (ch == '~')
 						mapLines[counter].Add(2);
+					else if (ch == 'e')
+					{
+						enemyLocations.Add(new Point(mapLines[counter].Count, counter));
+						mapLines[counter].Add(0);
+					}
 					else if (ch == '\n')
 					{
 						// A line starting with 'p' after a newline is a portal definition of the
@@ -276,7 +284,7 @@ namespace DimensionalDungeon
 
 				
 			//start world
-			world = new World(new string[] { "player", "ground", "wall", "cool" }, new Surface[] { wallSurface, groundSurface, portalSurface, portalSurface2 }, new World.TileType[]
+			world = new World(new string[] { "player", "ground", "wall", "cool", "enemy" }, new Surface[] { wallSurface, groundSurface, portalSurface, portalSurface2, enemySurface }, new World.TileType[]
 			{
 				new World.TileType("ground",true,true),
 				new World.TileType("wall",false,false),
@@ -285,6 +293,8 @@ namespace DimensionalDungeon
 
 			//creation of all beginning entities
 			player = new Player("player", playerX, playerY);
+			foreach (Point enemyLocation in enemyLocations)
+				new Enemy("enemy", "enemy", x: enemyLocation.X, y: enemyLocation.Y);
 			// The snap distance of half a pixel in world units makes the camera stop easing once
 			// it is visually on target.
 			camera = new Camera(new Vector(0, 0, 0), smoothTime, 0.5f / Program.UnitSize);

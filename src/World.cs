@@ -254,7 +254,15 @@ namespace DimensionalDungeon
 
         public void Update()
         {
-
+            // Frame times are counted in milliseconds, and every entity ticks once each
+            // betweenTickDelay.
+            Program.delay += Program.deltaTime * 1000;
+            if (Program.delay >= Program.betweenTickDelay)
+            {
+                Program.delay -= Program.betweenTickDelay;
+                foreach (Entity entity in Entities)
+                    entity.Tick();
+            }
         }
 
         public void Draw(Surface surface, int destX, int destY)
@@ -281,15 +289,20 @@ namespace DimensionalDungeon
                         ));
                 }
             }
-            // Only the player's top-left pixel is tested, so the player is skipped once that
-            // corner leaves the screen even if the rest would show.
-            if (0 <= destX + Program.player.PixelX && destX + Program.player.PixelX < Program.width &&
-                0 <= destY + Program.player.PixelY && destY + Program.player.PixelY < Program.height)
+            // Only an entity's top-left pixel is tested, so it is skipped once that corner leaves
+            // the screen even if the rest would show. Entities other than the player are drawn
+            // only on seen cells.
+            foreach (Entity entity in Entities)
             {
-                surface.Blit(surfaces[Program.player.surface][0], new Point(
-                    destX + Program.player.PixelX,
-                    destY + Program.player.PixelY
-                    ));
+                if ((entity == Program.player || tilesseen.ContainsKey(new Point(entity.x, entity.y))) &&
+                    0 <= destX + entity.PixelX && destX + entity.PixelX < Program.width &&
+                    0 <= destY + entity.PixelY && destY + entity.PixelY < Program.height)
+                {
+                    surface.Blit(surfaces[entity.surface][0], new Point(
+                        destX + entity.PixelX,
+                        destY + entity.PixelY
+                        ));
+                }
             }
 
         }

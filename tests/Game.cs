@@ -55,7 +55,7 @@ namespace DimensionalDungeon.Tests
             string[] rows = new StreamReader(Tools.LoadFile("CustomMaps/" + textMap)).ReadToEnd().Split('\n');
             for (int y = 0; y < rows.Length && !rows[y].StartsWith("p"); y++)
                 for (int x = 0; x < rows[y].Length; x++)
-                    Assert.Equal(" #~".IndexOf(rows[y][x]), Array.IndexOf(Program.world.tileTypes, Program.world.tiles[x, y].TileType));
+                    Assert.Equal(" #~".IndexOf(rows[y].Replace('e', ' ')[x]), Array.IndexOf(Program.world.tileTypes, Program.world.tiles[x, y].TileType));
         }
 
         /// <summary>Raises the key event the way the window does.</summary>
