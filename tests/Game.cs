@@ -52,10 +52,15 @@ namespace DimensionalDungeon.Tests
         /// <summary>Asserts that the world holds the tiles a text map's rows give, portal lines left out.</summary>
         public static void AssertTilesOf(string textMap)
         {
-            string[] rows = new StreamReader(Tools.LoadFile("CustomMaps/" + textMap)).ReadToEnd().Split('\n');
+            AssertTiles(new StreamReader(Tools.LoadFile("CustomMaps/" + textMap)).ReadToEnd().Replace('e', ' ').Split('\n'));
+        }
+
+        /// <summary>Asserts the tiles row by row: '#' wall, '~' tile type 2, ' ' ground.</summary>
+        public static void AssertTiles(params string[] rows)
+        {
             for (int y = 0; y < rows.Length && !rows[y].StartsWith("p"); y++)
                 for (int x = 0; x < rows[y].Length; x++)
-                    Assert.Equal(" #~".IndexOf(rows[y].Replace('e', ' ')[x]), Array.IndexOf(Program.world.tileTypes, Program.world.tiles[x, y].TileType));
+                    Assert.Equal(" #~".IndexOf(rows[y][x]), Array.IndexOf(Program.world.tileTypes, Program.world.tiles[x, y].TileType));
         }
 
         /// <summary>Raises the key event the way the window does.</summary>

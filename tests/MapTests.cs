@@ -46,10 +46,7 @@ namespace DimensionalDungeon.Tests
                 Program.maps = maps;
             }
 
-            string[] rows = { "#######", "#  ~  #", "#     #", "#######" };
-            for (int y = 0; y < rows.Length; y++)
-                for (int x = 0; x < rows[y].Length; x++)
-                    Assert.Equal(" #~".IndexOf(rows[y][x]), Array.IndexOf(Program.world.tileTypes, Program.world.tiles[x, y].TileType));
+            Game.AssertTiles("#######", "#  ~  #", "#     #", "#######");
             Assert.Equal(new Point(3, 2), new Point(Program.player.x, Program.player.y));
             Assert.Equal(new[] { Portal(2, 1, 5, 1, true), Portal(4, 2, 5, 2, false) }, Program.world.portals);
         }
