@@ -15,8 +15,8 @@ namespace DimensionalDungeon.Tests
     {
         const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Static;
 
-        /// <summary>Returns what Main printed; onTick runs before each of the program's ticks.</summary>
-        public static string Start(string menuAnswers, int ticks = 1, Action<int> onTick = null)
+        /// <summary>Returns what Main printed.</summary>
+        public static string Start(string menuAnswers, int ticks = 1)
         {
             foreach (FieldInfo field in typeof(Events).GetFields(Hidden))
                 if (typeof(Delegate).IsAssignableFrom(field.FieldType))
@@ -27,7 +27,6 @@ namespace DimensionalDungeon.Tests
             int count = 0;
             Events.Tick += (sender, args) =>
             {
-                onTick?.Invoke(count);
                 if (++count == ticks)
                     Press(Key.Escape);
                 else if (count > ticks + 100)
