@@ -143,7 +143,7 @@ namespace DimensionalDungeon
 						{
 							// Node equality compares only coordinates, so Contains finds an
 							// existing entry for the same tile.
-							if (!foundNodes.Contains(neighbour) || currentNode.gCost + 1 < neighbour.gCost)			//if neighbour is not in openList or new path is shorter
+							if (!foundNodes.Contains(neighbour) || currentNode.gCost + 1 < foundNodes[foundNodes.IndexOf(neighbour)].gCost)			//if neighbour is not in openList or new path is shorter
 							{
 								neighbour.parent = currentNode;
 								if (foundNodes.Contains(neighbour))

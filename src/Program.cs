@@ -222,8 +222,9 @@ namespace DimensionalDungeon
 						// characters inside the numbers are skipped.
 						if (i < mapChars.Length && mapChars[i] == 'p')
 						{
-							while (i < mapChars.Length && mapChars[i++] == 'p')
+							while (i < mapChars.Length && mapChars[i] == 'p')
 							{
+								i++;
 								bool visual = mapChars[i++] == 'h';
 								string x1 = "";
 								string y1 = "";
@@ -259,6 +260,10 @@ namespace DimensionalDungeon
 								}
 								portals.Add(new Tuple<Point, Point, bool>(new Point(int.Parse(x1), int.Parse(y1)), new Point(int.Parse(x2), int.Parse(y2)),visual));
 							}
+							// A tile row after the portal lines steps back onto the newline before
+							// it, which ends the row above the portal lines.
+							if (i < mapChars.Length)
+								i--;
 						}
 						else
 						{
@@ -269,6 +274,7 @@ namespace DimensionalDungeon
 						}
 					}
 				}
+				maxWidth = Math.Max(maxWidth, mapLines[counter].Count);
 				map = new int[maxWidth, mapLines.Count];
 				for (int y = 0; y < mapLines.Count; y++)
 				{

@@ -48,6 +48,24 @@ namespace DimensionalDungeon.Tests
             return printed.ToString();
         }
 
+        /// <summary>Starts a map from the tests' data, as the only map of the menu.</summary>
+        public static void StartTestMap(string file)
+        {
+            Assembly assembly = Program.assembly;
+            Tuple<string, string>[] maps = Program.maps;
+            Program.assembly = typeof(Game).Assembly;
+            Program.maps = new[] { Tuple.Create(file, file) };
+            try
+            {
+                Start("0\n");
+            }
+            finally
+            {
+                Program.assembly = assembly;
+                Program.maps = maps;
+            }
+        }
+
         /// <summary>Asserts that the world holds the tiles a text map's rows give, portal lines left out.</summary>
         public static void AssertTilesOf(string textMap)
         {

@@ -40,6 +40,22 @@ namespace DimensionalDungeon.Tests
         }
 
         [Fact]
+        public void TexturesKeepTheirPixelsWhenTurnedOrConverted()
+        {
+            // A 2x1 texture, red then blue, turns a quarter clockwise into a 1x2 one.
+            Surface wide = new Surface(2, 1);
+            wide.SetPixels(new Point(0, 0), new[,] { { Color.Red }, { Color.Blue } });
+            Surface turned = Tools.GenerateSurfaceRotations(wide)[1];
+            Assert.Equal(new Size(1, 2), new Size(turned.Width, turned.Height));
+            Assert.Equal(Color.Blue.ToArgb(), turned.GetPixel(new Point(0, 1)).ToArgb());
+
+            // A texture that already has the key colour keeps its pixels.
+            Surface keyed = new Surface(new Bitmap(1, 1)) { TransparentColor = Color.FromArgb(0, 0, 0, 1) };
+            keyed.Fill(Color.Red);
+            Assert.Equal(Color.Red.ToArgb(), Tools.ConvertSurface(keyed).GetPixel(new Point(0, 0)).ToArgb());
+        }
+
+        [Fact]
         public void TheMenuAsksAgainThenStartsTheChosenMap()
         {
             string printed = Game.Start("\nmap\n6\n-1\n0\n", ticks: 3);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Reflection;
 using DimensionalDungeon;
 using SdlDotNet.Input;
 using Xunit;
@@ -22,6 +21,12 @@ namespace DimensionalDungeon.Tests
 
             Game.AssertTilesOf("InfiniteMap.txt");
             Assert.Equal(new[] { Portal(0, 5, 18, 5, true), Portal(7, 14, 7, 0, false) }, Program.world.portals);
+
+            // Tile rows after portal lines go on the map; the last row is the widest.
+            Game.StartTestMap("PortalLines.txt");
+
+            Game.AssertTiles("##### ", "#   # ", "#   # ", "######");
+            Assert.Equal(new[] { Portal(3, 1, 3, 2, true), Portal(2, 1, 2, 2, false) }, Program.world.portals);
         }
 
         [Fact]
@@ -32,19 +37,7 @@ namespace DimensionalDungeon.Tests
             //   #QP~RP#
             //   #RR@VV#
             //   #######
-            Assembly assembly = Program.assembly;
-            Tuple<string, string>[] maps = Program.maps;
-            Program.assembly = typeof(MapTests).Assembly;
-            Program.maps = new[] { Tuple.Create("Rules", "Rules.png") };
-            try
-            {
-                Game.Start("0\n");
-            }
-            finally
-            {
-                Program.assembly = assembly;
-                Program.maps = maps;
-            }
+            Game.StartTestMap("Rules.png");
 
             Game.AssertTiles("#######", "#  ~  #", "#     #", "#######");
             Assert.Equal(new Point(3, 2), new Point(Program.player.x, Program.player.y));
