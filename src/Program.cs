@@ -26,7 +26,7 @@ namespace DimensionalDungeon
 		{
 			get
 			{
-				return (int)Math.Round((float)Math.Min(width, height) / Program.screenSize / Program.pixelsPerUnit);
+				return (int)Math.Round(Math.Min(width, height) / Program.screenSize / Program.pixelsPerUnit);
 			}
 		}
 		public static int UnitSize
@@ -91,7 +91,7 @@ namespace DimensionalDungeon
 			}
 			mapName = maps[num].Item2;
 
-			Program.Screen = Video.SetVideoMode(width, height, 32, (bool)true, (bool)false, (bool)false, (bool)true);
+			Program.Screen = Video.SetVideoMode(width, height, 32, true, false, false, true);
 			Video.WindowCaption = Program.title;
 			Events.TargetFps = Program.MaxFPS;
 			Events.Quit += Program.QuitApplication;
@@ -104,16 +104,16 @@ namespace DimensionalDungeon
 			// 720 / 16 / 2 = 22.5. Zoom is then derived back from it.
 			Program.screenSize = Math.Min(width, height) / Program.pixelsPerUnit / bestZoom;
 			Program.oldZoom = Program.Zoom;
-			Program.bestZoom = (float)Program.Zoom;
-			Surface surface = new Surface((int)Program.pixelsPerUnit, (int)Program.pixelsPerUnit);
+			Program.bestZoom = Program.Zoom;
+			Surface surface = new Surface(Program.pixelsPerUnit, Program.pixelsPerUnit);
 			surface.Fill(Color.Red);
-			Surface wallSurface = Tools.ConvertSurface(surface);
+			Surface playerSurface = Tools.ConvertSurface(surface);
 			surface.Fill(Color.Gray);
 			Surface groundSurface = Tools.ConvertSurface(surface);
 			surface.Fill(Color.White);
-			Surface portalSurface = Tools.ConvertSurface(surface);
+			Surface wallSurface = Tools.ConvertSurface(surface);
 			surface.Fill(Color.Cyan);
-			Surface portalSurface2 = Tools.ConvertSurface(surface);
+			Surface coolSurface = Tools.ConvertSurface(surface);
 			surface.Fill(Color.Orange);
 			Surface enemySurface = Tools.ConvertSurface(surface);
 			int[,] map = new int[0, 0];
@@ -200,32 +200,32 @@ namespace DimensionalDungeon
 				}
 				List<List<int>> mapLines = new List<List<int>> { new List<int> { } };
 				int maxWidth = 0;
-				int counter = 0;
+				int row = 0;
 				for (int i = 0; i < mapChars.Length;)
 				{
 					char ch = mapChars[i++];
 					if (ch == '#')
-						mapLines[counter].Add(1);
+						mapLines[row].Add(1);
 					else if (ch == ' ')
-						mapLines[counter].Add(0);
+						mapLines[row].Add(0);
 					else if (ch == '~')
-						mapLines[counter].Add(2);
+						mapLines[row].Add(2);
 					else if (ch == 'e')
 					{
-						enemyLocations.Add(new Point(mapLines[counter].Count, counter));
-						mapLines[counter].Add(0);
+						enemyLocations.Add(new Point(mapLines[row].Count, row));
+						mapLines[row].Add(0);
 					}
 					else if (ch == '\n')
 					{
 						// A line starting with 'p' after a newline is a portal definition of the
-						// form p<flag>x1,y1:x2,y2, where flag 'h' sets visual to true. Non-digit
-						// characters inside the numbers are skipped.
+						// form p<flag>x1,y1:x2,y2, where flag 'h' makes a horizontal portal, one walked
+						// through along x. Non-digit characters inside the numbers are skipped.
 						if (i < mapChars.Length && mapChars[i] == 'p')
 						{
 							while (i < mapChars.Length && mapChars[i] == 'p')
 							{
 								i++;
-								bool visual = mapChars[i++] == 'h';
+								bool horizontal = mapChars[i++] == 'h';
 								string x1 = "";
 								string y1 = "";
 								string x2 = "";
@@ -258,7 +258,7 @@ namespace DimensionalDungeon
 										y2 += mapChars[i - 1];
 									}
 								}
-								portals.Add(new Tuple<Point, Point, bool>(new Point(int.Parse(x1), int.Parse(y1)), new Point(int.Parse(x2), int.Parse(y2)),visual));
+								portals.Add(new Tuple<Point, Point, bool>(new Point(int.Parse(x1), int.Parse(y1)), new Point(int.Parse(x2), int.Parse(y2)),horizontal));
 							}
 							// A tile row after the portal lines steps back onto the newline before
 							// it, which ends the row above the portal lines.
@@ -268,13 +268,13 @@ namespace DimensionalDungeon
 						else
 						{
 							// Short rows are padded with ground (0) later, up to the widest row.
-							maxWidth = Math.Max(maxWidth, mapLines[counter].Count);
+							maxWidth = Math.Max(maxWidth, mapLines[row].Count);
 							mapLines.Add(new List<int>());
-							counter++;
+							row++;
 						}
 					}
 				}
-				maxWidth = Math.Max(maxWidth, mapLines[counter].Count);
+				maxWidth = Math.Max(maxWidth, mapLines[row].Count);
 				map = new int[maxWidth, mapLines.Count];
 				for (int y = 0; y < mapLines.Count; y++)
 				{
@@ -290,7 +290,7 @@ namespace DimensionalDungeon
 
 				
 			//start world
-			world = new World(new string[] { "player", "ground", "wall", "cool", "enemy" }, new Surface[] { wallSurface, groundSurface, portalSurface, portalSurface2, enemySurface }, new World.TileType[]
+			world = new World(new string[] { "player", "ground", "wall", "cool", "enemy" }, new Surface[] { playerSurface, groundSurface, wallSurface, coolSurface, enemySurface }, new World.TileType[]
 			{
 				new World.TileType("ground",true,true),
 				new World.TileType("wall",false,false),
@@ -327,7 +327,7 @@ namespace DimensionalDungeon
 		{
 			Program.width = args.Width;
 			Program.height = args.Height;
-			Program.Screen = Video.SetVideoMode(width, height, 32, (bool)true, (bool)false, (bool)false, (bool)true);
+			Program.Screen = Video.SetVideoMode(width, height, 32, true, false, false, true);
 			Program.SetScreenSize(Math.Min(width, height) / Program.pixelsPerUnit / Program.bestZoom);
 		}
 
@@ -371,7 +371,7 @@ namespace DimensionalDungeon
 				Program.screenSize = size;
 				world.UpdateSurfaces();
 				Program.oldZoom = Program.Zoom;
-				Program.bestZoom = (float)Program.Zoom;
+				Program.bestZoom = Program.Zoom;
 			}
 		}
 
@@ -388,7 +388,7 @@ namespace DimensionalDungeon
 			else if (args.Key == Key.Equals)
 			{
 				// Zooming in is refused when doubling the zoom would go above 20.
-				SetScreenSize((int)(2 * Program.Zoom) > 20 ? Program.screenSize : 0.5f * Program.screenSize);
+				SetScreenSize(2 * Program.Zoom > 20 ? Program.screenSize : 0.5f * Program.screenSize);
 			}
 		}
 
