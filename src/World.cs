@@ -58,14 +58,14 @@ namespace DimensionalDungeon
             }
         }
 
-        public World(string[] textureFiles, Surface[] surfacefiles, TileType[] tileTypes, int[,] tiles, List<Tuple<Point, Point, bool>> portals, List<Object> Objects = null, List<Entity> Entities = null)
+        public World(string[] textureNames, Surface[] textures, TileType[] tileTypes, int[,] tiles, List<Tuple<Point, Point, bool>> portals, List<Object> Objects = null, List<Entity> Entities = null)
         {
             this.tileTypes = tileTypes;
 
             int width = tiles.GetLength(0);
             int height = tiles.GetLength(1);
             this.tiles = new Tile[width, height];
-            Dictionary<Point, Point> _portals1_1, _portals1_2, _portals2_1, _portals2_2;
+            Dictionary<Point, Point> horizontalPortals, horizontalPortalsReversed, verticalPortals, verticalPortalsReversed;
             for (int y = 0; y < height; y++)
                 for (int x = 0; x < width; x++)
                 {
@@ -75,10 +75,10 @@ namespace DimensionalDungeon
                 }
             tilesseen = new Dictionary<Point, Tile>();
             this.portals = portals;
-            _portals1_1 = new Dictionary<Point, Point>();
-            _portals1_2 = new Dictionary<Point, Point>();
-            _portals2_1 = new Dictionary<Point, Point>();
-            _portals2_2 = new Dictionary<Point, Point>();
+            horizontalPortals = new Dictionary<Point, Point>();
+            horizontalPortalsReversed = new Dictionary<Point, Point>();
+            verticalPortals = new Dictionary<Point, Point>();
+            verticalPortalsReversed = new Dictionary<Point, Point>();
             foreach (Tuple<Point, Point, bool> tuple in portals)
             {
                 if (tuple.Item3)
@@ -86,24 +86,24 @@ namespace DimensionalDungeon
                     // A portal pair marked true goes into the first two dictionaries (forward and
                     // reverse); Add throws on a duplicate end cell, so each cell may be the first
                     // end of only one true portal and the second end of only one.
-                    _portals1_1.Add(tuple.Item1, tuple.Item2);
-                    _portals1_2.Add(tuple.Item2, tuple.Item1);
+                    horizontalPortals.Add(tuple.Item1, tuple.Item2);
+                    horizontalPortalsReversed.Add(tuple.Item2, tuple.Item1);
                 }
                 else
                 {
                     // Portals marked false fill the third and fourth dictionaries, which GetPortal
                     // consults for directions 1 and 3 only.
-                    _portals2_1.Add(tuple.Item1, tuple.Item2);
-                    _portals2_2.Add(tuple.Item2, tuple.Item1);
+                    verticalPortals.Add(tuple.Item1, tuple.Item2);
+                    verticalPortalsReversed.Add(tuple.Item2, tuple.Item1);
                 }
             }
-            portaldicts = new Tuple<Dictionary<Point, Point>, Dictionary<Point, Point>, Dictionary<Point, Point>, Dictionary<Point, Point>>(_portals1_1, _portals1_2, _portals2_1, _portals2_2);
+            portaldicts = new Tuple<Dictionary<Point, Point>, Dictionary<Point, Point>, Dictionary<Point, Point>, Dictionary<Point, Point>>(horizontalPortals, horizontalPortalsReversed, verticalPortals, verticalPortalsReversed);
             originalSurfaces = new Dictionary<string, Surface[]>();
-            for (int i = 0; i < textureFiles.Length; i++)
+            for (int i = 0; i < textureNames.Length; i++)
             {
                 // Each texture keeps four rotated images; UpdateSurfaces reads exactly indices 0
                 // to 3 of this array.
-                originalSurfaces.Add(textureFiles[i], Tools.FlipCircularArray<Surface>(Tools.GenerateSurfaceRotations(surfacefiles[i], true), true, false));
+                originalSurfaces.Add(textureNames[i], Tools.FlipCircularArray<Surface>(Tools.GenerateSurfaceRotations(textures[i], true), true, false));
             }
             // Tile images must exist before any Tile is drawn or converted to a Surface.
             UpdateSurfaces();
