@@ -46,7 +46,7 @@ namespace DimensionalDungeon
 			Vector springForce = delta * springConstant;
 			// Damping of 2*sqrt(k) with k = 1 is critical damping, so the camera settles without
 			// oscillating.
-			Vector dampingForce = velocity * -2 * (float)Math.Sqrt(1);
+			Vector dampingForce = velocity * -2 * (float)Math.Sqrt(springConstant);
 			Vector force = springForce + dampingForce;
 
 			velocity += force * smoothTime;
@@ -72,7 +72,6 @@ namespace DimensionalDungeon
 
 		public Vector SmoothDamp()
 		{
-			Vector target = this.target;
 			return SmoothDamp(target);
 
 		}

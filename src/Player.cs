@@ -99,13 +99,12 @@ namespace DimensionalDungeon
 
 		void DoAction(Action action, ModifierKeys modifierKeys = ModifierKeys.None)
 		{
-			int temp = (int)action;
+			int actionIndex = (int)action;
 			// The enum values Up through Right are 1 to 4, so (value - 1) * 90 gives the facing:
 			// Up 0, Left 90, Down 180, Right 270.
-			if (temp >= 1 && temp <= 4)
+			if (actionIndex >= 1 && actionIndex <= 4)
 			{
-				int temp2 = temp - 1;
-				rotation = temp2 * 90;
+				rotation = (actionIndex - 1) * 90;
 				// The Move direction codes do not follow enum order: Up moves -y (3), Left moves
 				// -x (2), Down moves +y (1), Right moves +x (0).
 				if (action == Action.Up)
@@ -120,14 +119,14 @@ namespace DimensionalDungeon
 				// which tiles are seen.
 				UpdateSeenTiles();
 			}
-			else if (temp >= 5 && temp <= 8)
+			else if (actionIndex >= 5 && actionIndex <= 8)
 			{
 				// For the rotate actions, value - 1 ranges from 4 to 7, which is 360 to 630
 				// degrees; the rotation setter wraps these to 0 to 270.
-				int temp2 = temp - 1;
-				if (rotation != temp2 * 90)
+				int quarterTurns = actionIndex - 1;
+				if (rotation != quarterTurns * 90)
 				{
-					rotation = temp2 * 90;
+					rotation = quarterTurns * 90;
 				}
 			}
 		}
