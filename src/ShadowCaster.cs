@@ -16,10 +16,10 @@ namespace DimensionalDungeon
         /// </summary>
         public static void ShadowCast(int originX, int originY, int radius)
         {
-            // Each octant starts between the axis (bottom) and the diagonal (top). With (radius + 1, 0)
-            // and (1, 1) for radius 5, the starting row bound at i = 0 is ceil(-6 / 11) = 0 and the
-            // ending one is ceil(-1 / 1) = -1, which Math.Max lifts to 0, so only the origin cell is
-            // scanned there.
+            // Each octant starts between the axis (bottom) and the diagonal (top). With
+            // (radius + 1, 0) and (1, 1) for radius 5, the starting row bound at i = 0 is
+            // ceil(-6 / 11) = 0 and the ending one is ceil(-1 / 1) = -1, which Math.Max lifts to 0,
+            // so only the origin cell is scanned there.
             Vector top = new Vector(1, 1),
                    bottom = new Vector(radius + 1, 0f);
             for (int i = 0; i < 8; ++i) RecursiveShadowCasting(originX, originY, radius, bottom, top, 0, 0, 0, i);
